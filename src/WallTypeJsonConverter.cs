@@ -1,6 +1,8 @@
 using Autodesk.Revit.DB;
 using Newtonsoft.Json;
 using System;
+using System.Collections.Generic;
+using System.Dynamic;
 
 namespace InteriorElevation
 {
@@ -22,6 +24,20 @@ namespace InteriorElevation
             var wallType = value as WallType;
             var cs = wallType.GetCompoundStructure();
             int numLayers = cs.LayerCount;
+            dynamic json = new ExpandoObject();
+            json.Id = wallType.Id.Value;
+            json.Name = wallType.Name;
+            json.Kind = wallType.Kind.ToString();
+            json.Width = wallType.Width;
+            // The widths of the compound structure's layers, in order.
+            var layers = new List<double>();
+            for (int i = 0; i < numLayers; i++)
+            {
+                layers.Add(cs.GetLayerWidth(i));
+            }
+            json.Layers = layers;
+            serializer.TypeNameHandling = TypeNameHandling.None;
+            serializer.Serialize(writer, json);
         }
     }
 }
