@@ -81,7 +81,7 @@ namespace InteriorElevation
                             }
                             else
                             {
-                                errors.Add($"Can't serialize geomObj {geomObj} nested in a GeomtryInstance");
+                                errors.Add($"Can't serialize geomObj {instGeomObj} nested in a GeomtryInstance");
                             }
                         }
                     }

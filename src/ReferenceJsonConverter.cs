@@ -2,12 +2,13 @@ using Autodesk.Revit.DB;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Dynamic;
 
 namespace InteriorElevation
 {
     /// <summary>
     /// Writes the element a Reference resolves to. For a wall with a location curve and a planar
-    /// face, it also measures signed distances from that face to each layer boundary.
+    /// face, it writes the wall beside the signed distances from that face to each layer boundary.
     /// </summary>
     public class ReferenceJsonConverter : JsonConverter
     {
@@ -82,7 +83,10 @@ namespace InteriorElevation
                 signedDistance = Util.SignedDistanceTo(face, cur);
                 lineParams.Add(signedDistance);
             }
-            serializer.Serialize(writer, wall as Wall);
+            dynamic json = new ExpandoObject();
+            json.Element = wall;
+            json.LayerDistances = lineParams;
+            serializer.Serialize(writer, json);
         }
     }
 }
