@@ -1,3 +1,6 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using InteriorElevation.Example;
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
 using System;
@@ -77,6 +80,28 @@ namespace InteriorElevation.Tests
         public async Task LoginUrlIsOnTheService()
         {
             Assert.Equal(_server.Url + "/login", await CropService.Instance.GetLoginURL());
+        }
+
+        [Fact]
+        public void CommandCropsTheViewToTheRoomLoopAndFailsWithTheStatus()
+        {
+            var doc = Model.Build();
+            var app = new App();
+            app.OnStartup(new UIControlledApplication());
+            var commandData = new ExternalCommandData { Application = new UIApplication { ActiveUIDocument = new UIDocument { Document = doc } } };
+            string message = null;
+            Assert.Equal(Result.Succeeded, new CropViewCommand().Execute(commandData, ref message, new ElementSet()));
+            var crop = doc.ActiveView.GetCropRegionShapeManager().GetCropShape().Single();
+            Assert.Equal(new[] { (12.0, 0.0, 0.0), (12, 0, 9), (12, 10, 9), (12, 10, 0) }, crop.Select(c => c.GetEndPoint(0)).Select(p => (p.X, p.Y, p.Z)));
+            Assert.False(crop.IsOpen());
+
+            // No room at its crop centre and no crop: the service has nothing to answer.
+            doc.ActiveView = doc.Add(new ViewSection { Origin = new XYZ(100, 0, 0), ViewDirection = new XYZ(-1, 0, 0), CropBox = new BoundingBoxXYZ { Min = new XYZ(0, 0, 0), Max = new XYZ(1, 1, 0) } });
+            Assert.Equal(Result.Failed, new CropViewCommand().Execute(commandData, ref message, new ElementSet()));
+            Assert.Contains("400", message);
+
+            app.OnShutdown(new UIControlledApplication());
+            Assert.Null(CropService.s_instance);
         }
     }
 }
