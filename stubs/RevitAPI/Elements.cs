@@ -87,9 +87,9 @@ namespace Autodesk.Revit.DB
 
     public class Level : Element { }
 
-    public enum ViewType { FloorPlan = 1, CeilingPlan = 2, Elevation = 3, Section = 117 }
+    public enum ViewType { Elevation = 3 }
 
-    public enum ViewDiscipline { Architectural = 1, Structural = 2, Mechanical = 4, Electrical = 8, Plumbing = 16, Coordination = 4095 }
+    public enum ViewDiscipline { Architectural = 1 }
 
     public class View : Element
     {
@@ -118,7 +118,7 @@ namespace Autodesk.Revit.DB
         public void SetCropShape(CurveLoop boundary) => _shape = new List<CurveLoop> { boundary };
     }
 
-    public enum WallKind { Unknown = -1, Basic = 0, Curtain = 1, Stacked = 2 }
+    public enum WallKind { Basic = 0, Curtain = 1 }
 
     public class CompoundStructure
     {

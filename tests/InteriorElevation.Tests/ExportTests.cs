@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using InteriorElevation.Example;
 using Newtonsoft.Json.Linq;
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -8,9 +9,11 @@ using Xunit;
 
 namespace InteriorElevation.Tests
 {
-    public class ExportTests
+    public class ExportTests : IDisposable
     {
         private readonly string _path = Path.GetTempFileName();
+
+        public void Dispose() => File.Delete(_path);
 
         [Fact]
         public void DimensionOnAWallFaceWritesTheWallAndItsLayerDistances()
@@ -26,7 +29,7 @@ namespace InteriorElevation.Tests
 
             var reference = JToken.Parse(File.ReadAllText(_path))[0]["Value"][0]["References"][0];
             Assert.Equal("East", (string)reference["Element"]["Name"]);
-            Assert.Equal(new[] { -0.5, -0.45, -0.05, 0 }, reference["LayerDistances"].Values<double>().Select(d => System.Math.Round(d, 9)));
+            Assert.Equal(new[] { -0.5, -0.45, -0.05, 0 }, reference["LayerDistances"].Values<double>().Select(d => Math.Round(d, 9)));
         }
 
         [Fact]

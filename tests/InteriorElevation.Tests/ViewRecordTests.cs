@@ -31,5 +31,14 @@ namespace InteriorElevation.Tests
             Assert.True(JToken.DeepEquals(first["metadata"]["CropShape"], second["originalCrop"]));
             Assert.Equal(4, second["metadata"]["CropShape"][0]["Vertices"].Count());
         }
+
+        [Fact]
+        public void LinkedElementsAreSelectedOnlyWithBoth()
+        {
+            var doc = Model.Build();
+            doc.Add(new RevitLinkInstance { LinkDocument = Model.Build() });
+            Assert.Equal(3, Util.SelectedElements(doc.ActiveView, HostOrLinked.Document).Count());
+            Assert.Equal(6, Util.SelectedElements(doc.ActiveView, HostOrLinked.Both).Count());
+        }
     }
 }
