@@ -64,7 +64,7 @@ namespace InteriorElevation
         /// </summary>
         private static HttpStatusCode GetResponseFromTask(Task<HttpResponseMessage> respMessageTask, out JToken result)
         {
-            var respMessage = respMessageTask.Result;
+            using var respMessage = respMessageTask.Result;
             if (respMessage != null && respMessage.IsSuccessStatusCode)
             {
                 string jsonString = respMessage.Content.ReadAsStringAsync().Result;

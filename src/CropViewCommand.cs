@@ -28,8 +28,8 @@ namespace InteriorElevation
             Serialization.To(record, view, new PlanDimensionContractResolver(), viewConverter,
                 new RoomJsonConverter(view, withCutLoop: true), new GeometryJsonConverter(view),
                 new GeometryElementJsonConverter(), new SolidJsonConverter(), new LineJsonConverter(),
-                new PolyLineJsonConverter(), new CurveLoopJsonConverter(), new XYZJsonConverter(),
-                new WallTypeJsonConverter());
+                new CurveJsonConverter(), new PolyLineJsonConverter(), new CurveLoopJsonConverter(),
+                new XYZJsonConverter(), new WallTypeJsonConverter());
 
             JToken crop = null;
             var status = CropService.Instance.Query(view.UniqueId, record.ToString(), ref crop);

@@ -8,9 +8,8 @@ namespace InteriorElevation
     {
         public override bool CanConvert(Type objectType)
         {
-            // Exact type match only, so a Line or other derived curve type never selects this
-            // converter through CanConvert.
-            return objectType.Equals(typeof(Curve));
+            // Any curve type: a curve's runtime type is always a subclass of the abstract Curve.
+            return typeof(Curve).IsAssignableFrom(objectType);
         }
 
         public override object? ReadJson(JsonReader reader,
@@ -26,9 +25,11 @@ namespace InteriorElevation
             dynamic c = new System.Dynamic.ExpandoObject();
             // Any curve becomes points along it under the key "Curve", not its exact definition.
             c.Curve = curve.Tessellate(); // List of xyz = polyline
-            // Clears type names for this and all later writes through the same serializer.
+            // Clears type names for this write; the serializer gets its setting back after it.
+            var typeNameHandling = serializer.TypeNameHandling;
             serializer.TypeNameHandling = TypeNameHandling.None;
             serializer.Serialize(writer, c);
+            serializer.TypeNameHandling = typeNameHandling;
         }
     }
 }

@@ -26,6 +26,7 @@ namespace InteriorElevation
             JsonWriter writer, CurveLoop curveLoop,
             JsonSerializer serializer)
         {
+            var typeNameHandling = serializer.TypeNameHandling;
             serializer.TypeNameHandling = TypeNameHandling.None;
 
             List<XYZ> vertices = [];
@@ -52,6 +53,7 @@ namespace InteriorElevation
             s.IsOpen = curveLoop.IsOpen();
             s.Vertices = vertices;
             serializer.Serialize(writer, s);
+            serializer.TypeNameHandling = typeNameHandling;
         }
     }
 }

@@ -77,7 +77,7 @@ namespace InteriorElevation
                             }
                             else if (instGeomObj is GeometryInstance)
                             {
-                                errors.Add($"Can't serialize GeometryInstance {geomObj} nested in a GeomtryInstance");
+                                errors.Add($"Can't serialize GeometryInstance {instGeomObj} nested in a GeomtryInstance");
                             }
                             else
                             {
@@ -109,10 +109,12 @@ namespace InteriorElevation
             if (profiles.Count > 0) jsonObj.Profiles = profiles;
             if (errors.Count > 0) jsonObj.Errors = errors;
 
-            // This changes the serializer passed in, so the setting stays in force for anything
-            // written with it afterwards. It keeps type-name metadata out of this object's output.
+            // Keeps type-name metadata out of this object's output. The serializer gets its setting
+            // back after it.
+            var typeNameHandling = serializer.TypeNameHandling;
             serializer.TypeNameHandling = TypeNameHandling.None;
             serializer.Serialize(writer, jsonObj);
+            serializer.TypeNameHandling = typeNameHandling;
         }
     }
 }

@@ -17,9 +17,10 @@ namespace InteriorElevation
             // A tessellated line gives its points under the same "Curve" key as general curves, so
             // both read alike.
             l.Curve = ((Curve)line).Tessellate(); // List of xyz = polyline
-            // Changes the shared serializer for later output too.
+            var typeNameHandling = serializer.TypeNameHandling;
             serializer.TypeNameHandling = TypeNameHandling.None;
             serializer.Serialize(writer, l);
+            serializer.TypeNameHandling = typeNameHandling;
         }
     }
 }

@@ -49,7 +49,9 @@ namespace InteriorElevation
             JsonWriter writer, Room room,
             JsonSerializer serializer)
         {
-            // Turns off type names for this serializer, so the output carries no $type entries.
+            // Turns off type names while the room is written, so its output carries no $type
+            // entries.
+            var typeNameHandling = serializer.TypeNameHandling;
             serializer.TypeNameHandling = TypeNameHandling.None;
 
             dynamic r = new ExpandoObject();
@@ -128,6 +130,7 @@ namespace InteriorElevation
             }
 
             serializer.Serialize(writer, r);
+            serializer.TypeNameHandling = typeNameHandling;
         }
     }
 }

@@ -57,7 +57,10 @@ namespace InteriorElevation
                 serializer.TypeNameHandling = TypeNameHandling.Objects;
                 serializer.Error += (object sender, Newtonsoft.Json.Serialization.ErrorEventArgs args) =>
                 {
-                    // Errors are marked handled here but not added to errors.
+                    if (args.CurrentObject == args.ErrorContext.OriginalObject)
+                    {
+                        errors.Add(args.ErrorContext.Error.Message);
+                    }
                     args.ErrorContext.Handled = true;
                 };
 

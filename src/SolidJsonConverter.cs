@@ -75,10 +75,12 @@ namespace InteriorElevation
                 val.TriangulatedFaces = triangulatedFaces;
             }
 
-            // Stops a $type entry on the ExpandoObject. The setting stays on this serializer for
-            // anything it writes afterwards.
+            // Stops a $type entry on the ExpandoObject. The serializer gets its setting back after
+            // it.
+            var typeNameHandling = serializer.TypeNameHandling;
             serializer.TypeNameHandling = TypeNameHandling.None;
             serializer.Serialize(writer, (object)val);
+            serializer.TypeNameHandling = typeNameHandling;
         }
         bool filterEdgesByPlane(IList<XYZ> edge)
         {

@@ -129,10 +129,11 @@ namespace InteriorElevation
                 metadata.Room = room;
             }
             data.metadata = metadata;
-            // This changes the serializer that was passed in, so anything it writes afterwards
-            // also has no type names.
+            // No type names in the record. The serializer gets its setting back after it.
+            var typeNameHandling = serializer.TypeNameHandling;
             serializer.TypeNameHandling = TypeNameHandling.None;
             serializer.Serialize(writer, data);
+            serializer.TypeNameHandling = typeNameHandling;
         }
 
         private IList<CurveLoop> getCropShape(View view)

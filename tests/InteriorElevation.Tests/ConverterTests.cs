@@ -58,6 +58,8 @@ namespace InteriorElevation.Tests
             var edges = Write(glazing, new GeometryJsonConverter())["GeometryElement"]["Solids"][0]["Edges"];
             Assert.Equal(12, edges.Count());
             Assert.Equal(new[] { 0.0, 0, 9 }, edges[0][0].Values<double>());
+            // A curve of any kind is written as its points.
+            Assert.Equal(2, Json.Write(Line.CreateBound(new XYZ(0, 0, 0), new XYZ(1, 0, 0)), new CurveJsonConverter(), new XYZJsonConverter())["Curve"].Count());
 
             var geometry = new GeometryElement { new Mesh(), new GeometryInstance(new GeometryElement { Model.Box(new XYZ(0, 0, 0), new XYZ(1, 1, 1)), new Point() }) };
             var written = Write(geometry, new GeometryElementJsonConverter());
