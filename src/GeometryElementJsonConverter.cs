@@ -27,12 +27,12 @@ namespace InteriorElevation
             {
                 if (geomObj is Solid)
                 {
-                    var instSolid = geomObj as Solid;
+                    var solid = geomObj as Solid;
                     // Solids with no faces or edges are dropped without an error entry, so they
                     // leave no trace in the output.
-                    if (instSolid.Faces.Size != 0 && instSolid.Edges.Size != 0)
+                    if (solid.Faces.Size != 0 && solid.Edges.Size != 0)
                     {
-                        solids.Add(instSolid);
+                        solids.Add(solid);
                     }
                 }
                 else if (geomObj is Mesh)

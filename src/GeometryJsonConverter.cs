@@ -68,14 +68,14 @@ namespace InteriorElevation
       json.LevelId = e.LevelId.Value;
       if (_type == typeof(Wall))
       {
-        var pippo = value as Wall;
-        json.WallType = pippo.WallType;
-        if (pippo.WallType.Kind == WallKind.Curtain)
+        var wall = value as Wall;
+        json.WallType = wall.WallType;
+        if (wall.WallType.Kind == WallKind.Curtain)
         {
           // Curtain wall geometry also includes objects that are not visible.
           op.IncludeNonVisibleObjects = true;
         }
-        json.GeometryElement = pippo.get_Geometry(op);
+        json.GeometryElement = wall.get_Geometry(op);
       }
       else if (_type == typeof(FootPrintRoof) || _type == typeof(ExtrusionRoof) ||
         _type == typeof(RoofBase))

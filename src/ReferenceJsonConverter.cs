@@ -72,7 +72,7 @@ namespace InteriorElevation
             double signedDistance = Util.SignedDistanceTo(face, origin);
             // Holds LayerCount + 1 values. Example: layers 0.1 and 0.2 give distances measured at
             // the origin, origin + 0.1 and origin + 0.3 along the normal.
-            var lineParams = new List<double>() { signedDistance };
+            var layerDistances = new List<double>() { signedDistance };
 
             var wallStructure = wall.WallType.GetCompoundStructure();
             var cur = origin;
@@ -81,11 +81,11 @@ namespace InteriorElevation
                 var layerWidth = wallStructure.GetLayerWidth(i);
                 cur = cur + normal * layerWidth;
                 signedDistance = Util.SignedDistanceTo(face, cur);
-                lineParams.Add(signedDistance);
+                layerDistances.Add(signedDistance);
             }
             dynamic json = new ExpandoObject();
             json.Element = wall;
-            json.LayerDistances = lineParams;
+            json.LayerDistances = layerDistances;
             serializer.Serialize(writer, json);
         }
     }

@@ -21,7 +21,7 @@ namespace InteriorElevation
         private View _view;
         private bool _with_solid;
         private bool _with_cut_loop;
-        private bool _with_close_shell;
+        private bool _with_closed_shell;
 
         public RoomJsonConverter(
             View view, bool withSolid = false,
@@ -30,7 +30,7 @@ namespace InteriorElevation
             _view = view;
             _with_solid = withSolid;
             _with_cut_loop = withCutLoop;
-            _with_close_shell = withClosedShell;
+            _with_closed_shell = withClosedShell;
         }
 
         public override Room ReadJson(
@@ -66,7 +66,7 @@ namespace InteriorElevation
             r.Area = room.Area;
 
             //  get its external boundary
-            if (_with_close_shell)
+            if (_with_closed_shell)
             {
                 // Closed shell wins over the other flags, and no bounding boxes are written in
                 // this case.
