@@ -33,8 +33,7 @@ namespace InteriorElevation
             
             foreach (Curve c in curveLoop)
             {
-                // The cast assumes Tessellate returns a List; another IList type would throw here.
-                var ps = (List<XYZ>)c.Tessellate();
+                var ps = c.Tessellate();
                 
                 //  skip the first point, it repeats the previous curve's last one
                 if (vertices.Count > 0)

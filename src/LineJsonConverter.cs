@@ -16,7 +16,7 @@ namespace InteriorElevation
             dynamic l = new System.Dynamic.ExpandoObject();
             // A tessellated line gives its points under the same "Curve" key as general curves, so
             // both read alike.
-            l.Curve = ((Curve)line).Tessellate(); // List of xyz = polyline
+            l.Curve = line.Tessellate(); // List of xyz = polyline
             var typeNameHandling = serializer.TypeNameHandling;
             serializer.TypeNameHandling = TypeNameHandling.None;
             serializer.Serialize(writer, l);

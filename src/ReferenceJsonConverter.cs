@@ -35,7 +35,7 @@ namespace InteriorElevation
                 serializer.Serialize(writer, element);
                 return;
             }
-            if (!((wall as Element).Location is LocationCurve locationCurve))
+            if (!(wall.Location is LocationCurve locationCurve))
             {
                 serializer.Serialize(writer, wall);
                 return;

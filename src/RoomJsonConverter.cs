@@ -104,7 +104,7 @@ namespace InteriorElevation
                     {
                         // The face lying on the cut plane faces opposite the plane normal and has
                         // its origin within 1e-6 of the plane.
-                        if (face is PlanarFace f && f != null &&
+                        if (face is PlanarFace f &&
                             f.FaceNormal.IsAlmostEqualTo(
                                 plane.Normal.Negate()) &&
                             Math.Abs(

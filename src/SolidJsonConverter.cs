@@ -79,7 +79,7 @@ namespace InteriorElevation
             // it.
             var typeNameHandling = serializer.TypeNameHandling;
             serializer.TypeNameHandling = TypeNameHandling.None;
-            serializer.Serialize(writer, (object)val);
+            serializer.Serialize(writer, val);
             serializer.TypeNameHandling = typeNameHandling;
         }
         bool filterEdgesByPlane(IList<XYZ> edge)
