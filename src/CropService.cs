@@ -32,8 +32,7 @@ namespace InteriorElevation
 
         public async Task<string> GetLoginURL()
         {
-            var url = await api.GetLoginUriString().ConfigureAwait(false);
-            return url;
+            return await api.GetLoginUriString().ConfigureAwait(false);
         }
 
         /// <summary>

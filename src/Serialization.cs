@@ -34,8 +34,7 @@ namespace InteriorElevation
             using (StreamWriter file = File.CreateText(outputPath))
             {
                 JsonSerializer serializer = new JsonSerializer();
-                var resolver = new PlanDimensionContractResolver();
-                serializer.ContractResolver = resolver;
+                serializer.ContractResolver = new PlanDimensionContractResolver();
                 serializer.Serialize(file, view);
             }
         }
@@ -51,8 +50,7 @@ namespace InteriorElevation
             using (StreamWriter file = File.CreateText(outPath))
             {
                 JsonSerializer serializer = new JsonSerializer();
-                var resolver = new PlanDimensionContractResolver();
-                serializer.ContractResolver = resolver;
+                serializer.ContractResolver = new PlanDimensionContractResolver();
                 serializer.Converters.Add(new ReferenceJsonConverter(doc));
                 serializer.TypeNameHandling = TypeNameHandling.Objects;
                 serializer.Error += (object sender, Newtonsoft.Json.Serialization.ErrorEventArgs args) =>
