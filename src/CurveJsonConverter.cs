@@ -26,10 +26,7 @@ namespace InteriorElevation
             // Any curve becomes points along it under the key "Curve", not its exact definition.
             c.Curve = curve.Tessellate(); // List of xyz = polyline
             // Clears type names for this write; the serializer gets its setting back after it.
-            var typeNameHandling = serializer.TypeNameHandling;
-            serializer.TypeNameHandling = TypeNameHandling.None;
-            serializer.Serialize(writer, c);
-            serializer.TypeNameHandling = typeNameHandling;
+            Serialization.WriteWithoutTypeNames(writer, c, serializer);
         }
     }
 }

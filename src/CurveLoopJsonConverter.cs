@@ -26,9 +26,6 @@ namespace InteriorElevation
             JsonWriter writer, CurveLoop curveLoop,
             JsonSerializer serializer)
         {
-            var typeNameHandling = serializer.TypeNameHandling;
-            serializer.TypeNameHandling = TypeNameHandling.None;
-
             List<XYZ> vertices = [];
             
             foreach (Curve c in curveLoop)
@@ -51,8 +48,7 @@ namespace InteriorElevation
             // first began.
             s.IsOpen = curveLoop.IsOpen();
             s.Vertices = vertices;
-            serializer.Serialize(writer, s);
-            serializer.TypeNameHandling = typeNameHandling;
+            Serialization.WriteWithoutTypeNames(writer, s, serializer);
         }
     }
 }

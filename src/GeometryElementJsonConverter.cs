@@ -111,10 +111,7 @@ namespace InteriorElevation
 
             // Keeps type-name metadata out of this object's output. The serializer gets its setting
             // back after it.
-            var typeNameHandling = serializer.TypeNameHandling;
-            serializer.TypeNameHandling = TypeNameHandling.None;
-            serializer.Serialize(writer, jsonObj);
-            serializer.TypeNameHandling = typeNameHandling;
+            Serialization.WriteWithoutTypeNames(writer, jsonObj, serializer);
         }
     }
 }

@@ -106,10 +106,7 @@ namespace InteriorElevation
       // Type names are turned off on the shared serializer before writing, so no "$type" entries
       // appear in this output. The setting is restored for later writes that use the same
       // serializer.
-      var typeNameHandling = serializer.TypeNameHandling;
-      serializer.TypeNameHandling = TypeNameHandling.None;
-      serializer.Serialize(writer, json);
-      serializer.TypeNameHandling = typeNameHandling;
+      Serialization.WriteWithoutTypeNames(writer, json, serializer);
     }
   }
 }

@@ -17,10 +17,7 @@ namespace InteriorElevation
             // A tessellated line gives its points under the same "Curve" key as general curves, so
             // both read alike.
             l.Curve = line.Tessellate(); // List of xyz = polyline
-            var typeNameHandling = serializer.TypeNameHandling;
-            serializer.TypeNameHandling = TypeNameHandling.None;
-            serializer.Serialize(writer, l);
-            serializer.TypeNameHandling = typeNameHandling;
+            Serialization.WriteWithoutTypeNames(writer, l, serializer);
         }
     }
 }

@@ -49,11 +49,6 @@ namespace InteriorElevation
             JsonWriter writer, Room room,
             JsonSerializer serializer)
         {
-            // Turns off type names while the room is written, so its output carries no $type
-            // entries.
-            var typeNameHandling = serializer.TypeNameHandling;
-            serializer.TypeNameHandling = TypeNameHandling.None;
-
             dynamic r = new ExpandoObject();
 
             //  Properties and Values Example
@@ -129,8 +124,9 @@ namespace InteriorElevation
                 }
             }
 
-            serializer.Serialize(writer, r);
-            serializer.TypeNameHandling = typeNameHandling;
+            // Turns off type names while the room is written, so its output carries no $type
+            // entries.
+            Serialization.WriteWithoutTypeNames(writer, r, serializer);
         }
     }
 }

@@ -20,6 +20,18 @@ namespace InteriorElevation
         /// clears the list.
         /// </summary>
         public static List<string> errors = new List<string>();
+
+        /// <summary>
+        /// Writes the value with type names turned off; the serializer gets its setting back after it.
+        /// </summary>
+        internal static void WriteWithoutTypeNames(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            var typeNameHandling = serializer.TypeNameHandling;
+            serializer.TypeNameHandling = TypeNameHandling.None;
+            serializer.Serialize(writer, value);
+            serializer.TypeNameHandling = typeNameHandling;
+        }
+
         public static void To(string outputPath, IEnumerable<Face> faces)
         {
             // CreateText overwrites an existing file at this path.

@@ -77,10 +77,7 @@ namespace InteriorElevation
 
             // Stops a $type entry on the ExpandoObject. The serializer gets its setting back after
             // it.
-            var typeNameHandling = serializer.TypeNameHandling;
-            serializer.TypeNameHandling = TypeNameHandling.None;
-            serializer.Serialize(writer, val);
-            serializer.TypeNameHandling = typeNameHandling;
+            Serialization.WriteWithoutTypeNames(writer, val, serializer);
         }
         bool filterEdgesByPlane(IList<XYZ> edge)
         {

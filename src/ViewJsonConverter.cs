@@ -130,10 +130,7 @@ namespace InteriorElevation
             }
             data.metadata = metadata;
             // No type names in the record. The serializer gets its setting back after it.
-            var typeNameHandling = serializer.TypeNameHandling;
-            serializer.TypeNameHandling = TypeNameHandling.None;
-            serializer.Serialize(writer, data);
-            serializer.TypeNameHandling = typeNameHandling;
+            Serialization.WriteWithoutTypeNames(writer, data, serializer);
         }
 
         private IList<CurveLoop> getCropShape(View view)

@@ -36,10 +36,7 @@ namespace InteriorElevation
                 layers.Add(cs.GetLayerWidth(i));
             }
             json.Layers = layers;
-            var typeNameHandling = serializer.TypeNameHandling;
-            serializer.TypeNameHandling = TypeNameHandling.None;
-            serializer.Serialize(writer, json);
-            serializer.TypeNameHandling = typeNameHandling;
+            Serialization.WriteWithoutTypeNames(writer, json, serializer);
         }
     }
 }

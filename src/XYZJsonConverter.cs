@@ -22,13 +22,9 @@ namespace InteriorElevation
             JsonWriter writer, XYZ value,
             JsonSerializer serializer)
         {
-            var typeNameHandling = serializer.TypeNameHandling;
-            serializer.TypeNameHandling = TypeNameHandling.None;
-
             double[] xyz = [value.X, value.Y, value.Z];
 
-            serializer.Serialize(writer, xyz);
-            serializer.TypeNameHandling = typeNameHandling;
+            Serialization.WriteWithoutTypeNames(writer, xyz, serializer);
         }
     }
 }
