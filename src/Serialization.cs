@@ -22,6 +22,20 @@ namespace InteriorElevation
         public static List<string> errors = new List<string>();
 
         /// <summary>
+        /// Records an error in errors and marks it handled, so serialization continues past it.
+        /// The handler runs again for each parent as the error bubbles up. Recording only where
+        /// CurrentObject is the original object logs each error once.
+        /// </summary>
+        private static void RecordError(object sender, Newtonsoft.Json.Serialization.ErrorEventArgs args)
+        {
+            if (args.CurrentObject == args.ErrorContext.OriginalObject)
+            {
+                errors.Add(args.ErrorContext.Error.Message);
+            }
+            args.ErrorContext.Handled = true;
+        }
+
+        /// <summary>
         /// Writes the value with type names turned off; the serializer gets its setting back after it.
         /// </summary>
         internal static void WriteWithoutTypeNames(JsonWriter writer, object value, JsonSerializer serializer)
@@ -65,14 +79,7 @@ namespace InteriorElevation
                 serializer.ContractResolver = new PlanDimensionContractResolver();
                 serializer.Converters.Add(new ReferenceJsonConverter(doc));
                 serializer.TypeNameHandling = TypeNameHandling.Objects;
-                serializer.Error += (object sender, Newtonsoft.Json.Serialization.ErrorEventArgs args) =>
-                {
-                    if (args.CurrentObject == args.ErrorContext.OriginalObject)
-                    {
-                        errors.Add(args.ErrorContext.Error.Message);
-                    }
-                    args.ErrorContext.Handled = true;
-                };
+                serializer.Error += RecordError;
 
                 serializer.Serialize(file, list);
             }
@@ -88,16 +95,7 @@ namespace InteriorElevation
                 {
                     serializer.Converters.Add(converter);
                 }
-                serializer.Error += (object sender, Newtonsoft.Json.Serialization.ErrorEventArgs args) =>
-                {
-                    // The handler runs again for each parent as the error bubbles up. Recording
-                    // only where CurrentObject is the original object logs each error once.
-                    if (args.CurrentObject == args.ErrorContext.OriginalObject)
-                    {
-                        errors.Add(args.ErrorContext.Error.Message);
-                    }
-                    args.ErrorContext.Handled = true;
-                };
+                serializer.Error += RecordError;
 
                 serializer.Serialize(file, data);
             }
@@ -114,14 +112,7 @@ namespace InteriorElevation
             // parent.
             serializer.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
             converters.ToList().ForEach(converter => serializer.Converters.Add(converter));
-            serializer.Error += (object sender, Newtonsoft.Json.Serialization.ErrorEventArgs args) =>
-            {
-                if (args.CurrentObject == args.ErrorContext.OriginalObject)
-                {
-                    errors.Add(args.ErrorContext.Error.Message);
-                }
-                args.ErrorContext.Handled = true;
-            };
+            serializer.Error += RecordError;
 
             serializer.Serialize(streamWriter, data);
         }
